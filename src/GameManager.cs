@@ -65,8 +65,10 @@ public class GameManager : MonoBehaviour
         BuildQuest();
         lives = maxLives;
         var pgo = GameObject.FindGameObjectWithTag("Player");
-        // The player respawns where it stood when the scene started.
+        // The player respawns where it stood when the scene started, and its death costs a life.
         if (pgo) { player = pgo.transform; respawnPoint = pgo.transform.position; }
+        var hp = player ? player.GetComponentInParent<Health>() : null;
+        if (hp) hp.OnDied += h => OnPlayerDeath();
     }
 
     /// <summary>
@@ -129,6 +131,7 @@ public class GameManager : MonoBehaviour
         {
             q.Progress();
             if (q.IsComplete) Advance();
+            else OnQuestChanged?.Invoke();
         }
         else if (q.type == QuestType.Reach && tag == q.targetTag && tag == "Relic")
         {
@@ -144,6 +147,7 @@ public class GameManager : MonoBehaviour
         {
             q.Progress();
             if (q.IsComplete) Advance();
+            else OnQuestChanged?.Invoke();
         }
     }
 

@@ -57,14 +57,15 @@ public class NPC : MonoBehaviour
             var pos = transform.position + transform.forward * 1.5f;
             pos.y = 0.5f;
             var go = Instantiate(prefab, pos, Quaternion.identity);
-            // Ensures the spawned copy can be collected.
+            // Ensures the spawned copy can be collected; the copy of an inactive template starts inactive.
             if (go.GetComponent<ItemPickup>() == null) go.AddComponent<ItemPickup>();
+            go.SetActive(true);
         }
     }
 
     GameObject FindItemPrefab(string tag)
     {
-        var all = FindObjectsOfType<GameObject>();
+        var all = FindObjectsOfType<GameObject>(true);
         foreach (var go in all)
         {
             if (go.tag == tag && !go.activeInHierarchy)

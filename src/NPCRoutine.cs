@@ -42,7 +42,7 @@ public class NPCRoutine : MonoBehaviour
             dir.y = 0;
             if (dir.magnitude > 0.5f)
             {
-                transform.Translate(dir.normalized * moveSpeed * Time.deltaTime);
+                transform.Translate(dir.normalized * moveSpeed * Time.deltaTime, Space.World);
                 transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(dir), 5f * Time.deltaTime);
             }
             else

@@ -133,6 +133,8 @@ public class SaveSystem : MonoBehaviour
                     var item = ContentManager.Instance?.GetItem(id);
                     if (item != null) equip.Inventory.Add(item);
                 }
+                equip.Equip(ContentManager.Instance?.GetItem(data.equippedWeapon));
+                equip.Equip(ContentManager.Instance?.GetItem(data.equippedArmor));
             }
             if (fac != null && data.factionIds != null)
             {
