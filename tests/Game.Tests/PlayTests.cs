@@ -256,7 +256,10 @@ public class PlayTests
         Assert.InRange(cycle.timeOfDay, 0.524f, 0.527f);
         Assert.True(sun.intensity < 1.1f);
         Assert.NotEqual(noonSun, sun.transform.rotation.eulerAngles);
-        Assert.True(guard.position.z > post.z + 2);
+        Engine.Run(6.2f);
+        Assert.True(Vector3.Distance(guard.position, GameObject.Find("GuardWatch").transform.position) < 1);
+        Engine.Run(8.3f);
+        Assert.True(Vector3.Distance(guard.position, post) < 1);
     }
 
     [Fact]
