@@ -31,7 +31,6 @@ public static class GameBootstrap
         var pivot = new GameObject("CameraPivot", typeof(CameraFollow));
         pivot.GetComponent<CameraFollow>().target = player.transform;
         var cam = new GameObject("Main Camera", typeof(Camera));
-        cam.tag = "MainCamera";
         cam.transform.SetParent(pivot.transform, false);
         cam.transform.localPosition = new Vector3(0, 3, -6);
         cam.transform.localEulerAngles = new Vector3(15, 0, 0);

@@ -14,7 +14,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         internal abstract Vector3 LocalCenter { get; }
         internal abstract Vector3 LocalHalfSize { get; }
