@@ -32,8 +32,8 @@ public class DayNightCycle : MonoBehaviour
     void ApplyLighting()
     {
         if (sun == null) return;
-        // Zero degrees at sunrise (0.25). At noon the angle is 0.25 / 0.6 × 360 = 150 degrees.
-        float sunAngle = (timeOfDay - 0.25f) / 0.6f * 360f;
+        // Zero degrees at sunrise (0.25), 90 (overhead) at noon and 180 at sunset (0.75).
+        float sunAngle = (timeOfDay - 0.25f) * 360f;
         sun.transform.rotation = Quaternion.Euler(sunAngle, -30f, 0f);
 
         // dayT is 1 at noon and reaches 0 one third of a day away (hours 4 and 20).

@@ -73,11 +73,12 @@ public class DialogueSystem : MonoBehaviour
         if (ch == null) return;
 
         string line;
-        // The exposed-wizard line takes precedence over the "met" greeting. Interactions[charId]
-        // must already exist, either seeded in Awake or created by RecordInteraction.
+        // The exposed-wizard line takes precedence over the "met" greeting. A character not yet
+        // seeded in Awake or recorded by RecordInteraction has not been met.
+        bool met = Interactions.TryGetValue(charId, out var seen) && seen.Contains("met");
         if (sm != null && sm.HasFlag("wizard_exposed") && charId == "wizard")
             line = "You know... you actually know what I've been doing. Fine. Ask.";
-        else if (Interactions[charId].Contains("met"))
+        else if (met)
             line = $"({ch.personality}) I've been expecting you, traveler.";
         else
             line = $"({ch.personality}) {ch.motivation}";
@@ -86,7 +87,7 @@ public class DialogueSystem : MonoBehaviour
         // "met" interaction and the wizard_exposed flag.
         var opts = new List<DialogueChoice>();
         opts.Add(new DialogueChoice("Greet", "greet", "A polite greeting."));
-        if (Interactions[charId].Contains("met"))
+        if (met)
             opts.Add(new DialogueChoice("Ask about the secret", "ask_secret", "Probe for what they're hiding."));
         if (sm != null && sm.HasFlag("wizard_exposed") && charId == "wizard")
             opts.Add(new DialogueChoice("Confront", "confront", "Hold them to account."));

@@ -35,6 +35,7 @@ public class EnemyAI : MonoBehaviour, IAttackable
     int wpIndex;
     float stateTime;
     float lastAttack;
+    Color? flashBase;
     EnemyState state = EnemyState.Patrol;
 
     void Awake()
@@ -216,7 +217,8 @@ public class EnemyAI : MonoBehaviour, IAttackable
         if (mats)
         {
             var m = mats.material;
-            Color orig = m.color;
+            // The colour before the first flash, so a hit during a flash does not keep the red.
+            Color orig = flashBase ??= m.color;
             StartCoroutine(FlashRoutine(m, orig));
         }
     }

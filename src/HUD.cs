@@ -113,7 +113,7 @@ public class HUD : MonoBehaviour
         // Health bar
         var hpBG = MakePanel(canvasGO.transform, "HealthBG", new Vector3(30, 1010, 30), new Vector2(300, 34));
         hpBG.GetComponent<Image>().color = new Color(0, 0, 0, 0.5f);
-        var hpFill = MakePanel(canvasGO.transform, "HealthBar", Vector3.zero, Vector2.zero);
+        var hpFill = MakePanel(canvasGO.transform, "HealthBar", new Vector3(5, 5, 0), Vector2.zero);
         // With false, the fill keeps its local layout and sits in its background's space.
         hpFill.transform.SetParent(hpBG.transform, false);
         healthFill = hpFill.GetComponent<Image>();
@@ -142,6 +142,7 @@ public class HUD : MonoBehaviour
         dialoguePanel = new GameObject("Dialogue", typeof(RectTransform));
         dialoguePanel.transform.SetParent(canvasGO.transform, false);
         var dpRT = dialoguePanel.GetComponent<RectTransform>();
+        dpRT.anchorMin = dpRT.anchorMax = new Vector2(0.5f, 0);
         dpRT.anchoredPosition = new Vector2(0, 130);
         dpRT.sizeDelta = new Vector2(900, 120);
         dialoguePanel.AddComponent<Image>().color = new Color(0.05f, 0.05f, 0.1f, 0.85f);
@@ -163,7 +164,7 @@ public class HUD : MonoBehaviour
         restartBtn.gameObject.SetActive(false);
 
         // Crosshair
-        crosshair = MakeText(canvasGO.transform, "Crosshair", Vector3.zero, 34, TextAnchor.MiddleCenter);
+        crosshair = MakeText(canvasGO.transform, "Crosshair", new Vector3(960, 540, 0), 34, TextAnchor.MiddleCenter);
         crosshair.text = "+";
         crosshair.color = new Color(1, 1, 1, 0.7f);
 
@@ -179,6 +180,8 @@ public class HUD : MonoBehaviour
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
         var rt = go.GetComponent<RectTransform>();
+        // Placed by its bottom-left corner, from its parent's bottom-left.
+        rt.anchorMin = rt.anchorMax = rt.pivot = Vector2.zero;
         rt.anchoredPosition = pos;
         rt.sizeDelta = size;
         go.AddComponent<Image>();
@@ -190,6 +193,10 @@ public class HUD : MonoBehaviour
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
         var rt = go.GetComponent<RectTransform>();
+        // Texts on the canvas are placed from the screen's bottom-left, others from their parent's
+        // centre. The pivot follows the alignment, so an upper-left text hangs from pos.
+        if (parent.GetComponent<Canvas>()) rt.anchorMin = rt.anchorMax = Vector2.zero;
+        rt.pivot = new Vector2((int)anchor % 3 * 0.5f, 1f - (int)anchor / 3 * 0.5f);
         rt.anchoredPosition = pos;
         rt.sizeDelta = new Vector2(600, 60);
         var t = go.AddComponent<Text>();

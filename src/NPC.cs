@@ -30,8 +30,8 @@ public class NPC : MonoBehaviour
         var gm = GameManager.Instance;
         if (gm != null && gm.IsQuestTarget(gameObject))
         {
-            // Falls back to the first of lines, then to "Hello.", when questLine is null.
-            ShowText(questLine ?? (lines != null && lines.Length > 0 ? lines[0] : "Hello."));
+            // Falls back to the first of lines, then to "Hello.", when questLine is null or empty.
+            ShowText(!string.IsNullOrEmpty(questLine) ? questLine : (lines != null && lines.Length > 0 ? lines[0] : "Hello."));
             if (givesItemTag != null)
             {
                 SpawnItem(givesItemTag);

@@ -55,7 +55,7 @@ public class StoryManager : MonoBehaviour
             VillageDestroyed = true;
             OnWorldStateChanged?.Invoke();
         }
-        OnWorldStateChanged?.Invoke();
+        else OnWorldStateChanged?.Invoke();
     }
 
     public void GrowVillage()

@@ -173,7 +173,10 @@ public class ThirdPersonController : MonoBehaviour
 
     bool IsGrounded()
     {
-        // A 0.3-radius probe 0.2 above the pivot assumes the pivot is at the feet.
-        return Physics.CheckSphere(transform.position + Vector3.up * 0.2f, 0.3f, LayerMask.GetMask("Ground","Default"));
+        // A 0.3-radius probe 0.2 above the pivot assumes the pivot is at the feet. The player's own
+        // colliders are skipped.
+        foreach (var c in Physics.OverlapSphere(transform.position + Vector3.up * 0.2f, 0.3f, LayerMask.GetMask("Ground","Default")))
+            if (!c.transform.IsChildOf(transform)) return true;
+        return false;
     }
 }

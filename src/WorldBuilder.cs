@@ -174,9 +174,10 @@ public static class WorldBuilder
             // about (0, 8, 25), since Cos of 90 degrees in floats is near but not exactly zero.
             wall.transform.localPosition = new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad) * 25, 8, Mathf.Sin(angle * Mathf.Deg2Rad) * 25);
             wall.transform.localScale = new Vector3(30, 16, 4);
-            // This sets world rotation, which equals the local rotation only while the castle root
-            // stays unrotated.
-            wall.transform.rotation = Quaternion.Euler(0, angle, 0);
+            // A quarter turn lays each wall's long side across its axis, so the four enclose the
+            // castle. This sets world rotation, which equals the local rotation only while the
+            // castle root stays unrotated.
+            wall.transform.rotation = Quaternion.Euler(0, angle + 90f, 0);
             wall.GetComponent<MeshRenderer>().material.color = new Color(0.55f, 0.55f, 0.6f);
         }
 

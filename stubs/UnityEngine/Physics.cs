@@ -99,8 +99,8 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius) => Active().Where(c => Touches(c, position, radius)).ToArray();
 
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask) =>
-            Active().Any(c => (layerMask & 1 << c.gameObject.layer) != 0 && Touches(c, position, radius));
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
+            OverlapSphere(position, radius).Where(c => (layerMask & 1 << c.gameObject.layer) != 0).ToArray();
 
         /// <summary>Moves the bodies under gravity, rests each on a solid top it has just sunk into, then
         /// sends OnTriggerEnter to both sides of each new overlap of a trigger with a collider that has a

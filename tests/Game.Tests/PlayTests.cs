@@ -34,6 +34,9 @@ public class PlayTests
         Assert.Equal(300f, camera.localEulerAngles.x, 2);
         Engine.Mouse(0, -100);
         Assert.Equal(30f, camera.localEulerAngles.x, 2);
+        Scene.PlaceAt(new Vector3(0, 3, 0));
+        Engine.Run(1);
+        Assert.InRange(Scene.Player.position.y, -0.05f, 0.05f);
     }
 
     [Fact]
@@ -223,6 +226,7 @@ public class PlayTests
         Scene.Start();
         foreach (var area in new[] { "DarkForest", "AbandonedMine", "UndergroundRuins", "RuinedCastle", "ForgottenTemple" })
             Assert.True(GameObject.Find(area));
+        Assert.Contains(Physics.OverlapSphere(new Vector3(145, 8, 50), 0.1f), c => c.gameObject.name == "CastleWall0");
         var progression = PlayerProgression.Instance;
         Scene.PlaceAt(GameObject.Find("OldLetter").transform.position + new Vector3(0, -0.5f, -3));
         var log = Scene.Log(() => Engine.Hold(0.8f, KeyCode.W));
@@ -250,6 +254,7 @@ public class PlayTests
         cycle.timeOfDay = 0.5f;
         Engine.Frame();
         Assert.Equal(1.1f, sun.intensity, 2);
+        Assert.True(sun.transform.forward.y < -0.99f);
         Assert.Equal(0.45f, RenderSettings.ambientLight.r, 2);
         var noonSun = sun.transform.rotation.eulerAngles;
         Engine.Run(3);

@@ -213,7 +213,8 @@ public class RuleTests
         Scene.Start();
         var dialogue = DialogueSystem.Instance;
         var lines = new List<string>();
-        dialogue.OnDialogueStart += (name, line, choices) => lines.Add(line + " | " + string.Join(", ", System.Array.ConvertAll(choices, c => c.label)));
+        System.Action<string, string, DialogueChoice[]> record = (name, line, choices) => lines.Add(line + " | " + string.Join(", ", System.Array.ConvertAll(choices, c => c.label)));
+        dialogue.OnDialogueStart += record;
         dialogue.StartDialogue("nobody");
         Assert.Empty(lines);
         dialogue.AdjustOpinion("wizard", 70);
@@ -230,6 +231,16 @@ public class RuleTests
         Assert.Equal(new[] {
             "(Gruff) I've been expecting you, traveler. | Greet, Ask about the secret, Part ways",
             "You know... you actually know what I've been doing. Fine. Ask. | Greet, Confront, Part ways" }, lines);
+
+        // Woken before the content, it seeds no one, and a first talk still opens.
+        Object.Destroy(dialogue.gameObject);
+        Object.Destroy(ContentManager.Instance.gameObject);
+        Engine.Frame();
+        var early = new GameObject("EarlyDialogue", typeof(DialogueSystem)).GetComponent<DialogueSystem>();
+        new GameObject("LateContent", typeof(ContentManager));
+        early.OnDialogueStart += record;
+        early.StartDialogue("blacksmith");
+        Assert.EndsWith("| Greet, Part ways", lines[^1]);
     }
 
     [Fact]
