@@ -170,7 +170,7 @@ public class ContentManager : MonoBehaviour
     public EndingDef() { } public EndingDef(Endings e) { id = e.id; name = e.name; condition = e.condition; epilogue = e.epilogue; }
 }
 
-// JSONUtility needs explicit types
+// JsonUtility needs explicit types
 [Serializable] public class StoryData { public string title; public string premise; public Act[] acts; public string[] flags; public Lore[] lore;
 }
 [Serializable] public class CharacterData { public Chars[] characters; }

@@ -139,7 +139,7 @@ public static class FontHelper {
         // Tries the built-in fonts first, then OS fonts in order. Exceptions are swallowed, and
         // the result is null if nothing loads.
         Font f = null;
-        try { f = Resources.GetBuiltinResource<Font>("LegacySans.ttf"); } catch { }
+        try { f = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf"); } catch { }
         if (f == null) { try { f = Resources.GetBuiltinResource<Font>("Arial.ttf"); } catch { } }
         if (f == null)
         {

@@ -67,7 +67,7 @@ public class HUD : MonoBehaviour
         Font f = null;
         // Each lookup is wrapped, so a missing built-in name falls through to the next try. If
         // every attempt fails the result is null and text gets no font.
-        try { f = Resources.GetBuiltinResource<Font>("LegacySans.ttf"); } catch { }
+        try { f = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf"); } catch { }
         if (f == null)
         {
             try { f = Resources.GetBuiltinResource<Font>("Arial.ttf"); } catch { }
