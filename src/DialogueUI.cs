@@ -51,7 +51,7 @@ public class DialogueUI : MonoBehaviour
         nameText = MakeText(panel.transform, "DName", new Vector3(-520, 70, 0), 28, TextAnchor.UpperLeft, font); nameText.color = new Color(0.5f, 0.85f, 1f);
         lineText = MakeText(panel.transform, "DLine", new Vector3(-520, 20, 0), 24, TextAnchor.UpperLeft, font);
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < choiceButtons.Length; i++)
         {
             var btn = MakeButton(panel.transform, "Choice" + i, new Vector3(-520 + i * 360, -70, 0), font);
             choiceButtons[i] = btn; choiceLabels[i] = btn.GetComponentInChildren<Text>();
@@ -77,7 +77,7 @@ public class DialogueUI : MonoBehaviour
         currentChoices = choices;
         nameText.text = name;
         lineText.text = line;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < choiceButtons.Length; i++)
         {
             // Labels are numbered from 1 to match the 1-3 keyboard shortcuts.
             if (i < choices.Length) { choiceLabels[i].text = $"{i + 1}. {choices[i].label}"; choiceButtons[i].interactable = true; }
@@ -100,7 +100,7 @@ public class DialogueUI : MonoBehaviour
     {
         if (panel != null && panel.activeSelf)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < choiceButtons.Length; i++)
                 if (Input.GetKeyDown(KeyCode.Alpha1 + i) && currentChoices != null && i < currentChoices.Length) OnChoice(i); // 1-3
             // E ends the dialogue only when a character id was resolved.
             if (Input.GetKeyDown(KeyCode.E))

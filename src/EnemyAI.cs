@@ -213,10 +213,10 @@ public class EnemyAI : MonoBehaviour, IAttackable
 
     void Flash()
     {
-        var mats = GetComponentInChildren<Renderer>();
-        if (mats)
+        var rend = GetComponentInChildren<Renderer>();
+        if (rend)
         {
-            var m = mats.material;
+            var m = rend.material;
             // The colour before the first flash, so a hit during a flash does not keep the red.
             Color orig = flashBase ??= m.color;
             StartCoroutine(FlashRoutine(m, orig));

@@ -118,10 +118,10 @@ public class HUD : MonoBehaviour
         hpFill.transform.SetParent(hpBG.transform, false);
         healthFill = hpFill.GetComponent<Image>();
         healthFill.color = new Color(0.85f, 0.15f, 0.15f);
-        var hpCB = hpFill.GetComponent<RectTransform>();
+        var hpFillRT = hpFill.GetComponent<RectTransform>();
         // 290x24 inside the 300x34 background leaves a 5 px margin on each side. Update rescales
         // only the width.
-        hpCB.sizeDelta = new Vector2(290, 24);
+        hpFillRT.sizeDelta = new Vector2(290, 24);
 
         // Lives
         livesText = MakeText(canvasGO.transform, "Lives", new Vector3(30, 970, 30), 28, TextAnchor.UpperLeft);
