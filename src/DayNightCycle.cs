@@ -37,7 +37,7 @@ public class DayNightCycle : MonoBehaviour
         sun.transform.rotation = Quaternion.Euler(sunAngle, -30f, 0f);
 
         // dayT is 1 at noon and reaches 0 one third of a day away (hours 4 and 20).
-        float dayT = Mathf.Clamp01(1f - Mathf.Abs((timeOfDay - 0.5f)) * 3f);
+        float dayT = Mathf.Clamp01(1f - Mathf.Abs(timeOfDay - 0.5f) * 3f);
         sun.intensity = Mathf.Lerp(0.1f, 1.1f, dayT);
 
         RenderSettings.ambientLight = Color.Lerp(nightAmbient, dayAmbient, dayT);

@@ -46,8 +46,7 @@ public class DialogueSystem : MonoBehaviour
     public void SetOpinion(string charId, int value)
     {
         // Opinions are always stored clamped to 0..100.
-        if (Opinions.ContainsKey(charId)) Opinions[charId] = Mathf.Clamp(value, 0, 100);
-        else Opinions[charId] = Mathf.Clamp(value, 0, 100);
+        Opinions[charId] = Mathf.Clamp(value, 0, 100);
     }
 
     public void AdjustOpinion(string charId, int delta)

@@ -129,7 +129,7 @@ public class EnemyAI : MonoBehaviour, IAttackable
     {
         if (waypoints == null || waypoints.Length == 0) return;
         Vector3 target = waypoints[wpIndex].position;
-        Vector3 dir = (target - transform.position);
+        Vector3 dir = target - transform.position;
         dir.y = 0;
         // Within 0.5 horizontal units counts as arrived. The enemy waits patrolWait seconds there,
         // then moves to the next waypoint, wrapping to the first.
@@ -150,7 +150,7 @@ public class EnemyAI : MonoBehaviour, IAttackable
 
     void Chase()
     {
-        Vector3 dir = (player.position - transform.position);
+        Vector3 dir = player.position - transform.position;
         dir.y = 0;
         MoveToward(dir.normalized, chaseSpeed);
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Linq;
 
 public class SaveSystem : MonoBehaviour
 {
@@ -56,7 +57,7 @@ public class SaveSystem : MonoBehaviour
         {
             data.chapter = story.CurrentChapter;
             data.act = story.CurrentAct;
-            data.flags = System.Linq.Enumerable.ToArray(story.ActiveFlags);
+            data.flags = story.ActiveFlags.ToArray();
             data.villageSafety = story.VillageSafety;
             data.villageGrows = story.VillageGrows;
             data.villageDestroyed = story.VillageDestroyed;

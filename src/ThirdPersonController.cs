@@ -26,7 +26,6 @@ public class ThirdPersonController : MonoBehaviour
     public Transform weaponPivot;
 
     Rigidbody rb;
-    Vector3 velocity;
     bool attacking;
     float lastAttackTime = -99f;
     float attackAnimStart;
@@ -116,7 +115,7 @@ public class ThirdPersonController : MonoBehaviour
         {
             var target = c.GetComponentInParent<IAttackable>();
             if (target == null) continue;
-            Vector3 toT = (c.transform.position - (transform.position + Vector3.up * 1f));
+            Vector3 toT = c.transform.position - (transform.position + Vector3.up * 1f);
             if (Vector3.Angle(fwd, toT) <= attackArc * 0.5f)
             {
                 target.TakeDamage(attackDamage, transform.position);
@@ -136,9 +135,8 @@ public class ThirdPersonController : MonoBehaviour
             {
                 cur.y += gravity * Time.fixedDeltaTime;
             }
-            Vector3 wishDir = Vector3.zero;
             // recompute move in world (camera might own rotation)
-            wishDir = GetWishDirection();
+            Vector3 wishDir = GetWishDirection();
             // Horizontal velocity is replaced every physics step from input, so outside x/z forces
             // do not persist.
             cur.x = wishDir.x;
